@@ -130,10 +130,12 @@ namespace pelmefen.GardaZo
         {
             if (back.Count > 0)
             {
-                // The current path goes onto the forward list before SetPath runs, and the target
-                // is removed from back only after SetPath has added the current path again.
+                // The target leaves back first; SetPath then pushes the current path onto back,
+                // and that entry is dropped, since the current path goes onto forvard instead.
+                string target = back[back.Count - 1];
+                back.RemoveAt(back.Count - 1);
                 forvard.Add(this.Path);
-                SetPath(back[back.Count - 1], false);
+                SetPath(target, false);
                 back.RemoveAt(back.Count - 1);
             }
         }
@@ -142,7 +144,7 @@ namespace pelmefen.GardaZo
         {
             if (forvard.Count > 0)
             {
-                back.Add(forvard[forvard.Count - 1]);
+                // SetPath pushes the path being left onto back.
                 SetPath(forvard[forvard.Count - 1], false);
                 forvard.RemoveAt(forvard.Count - 1);
             }

@@ -342,6 +342,14 @@ namespace pelmefen.GardaZo
             return base.IsInputKey(keyData);
         }
 
+        // Mono asks IsInputKey twice for one key press (from PreProcessMessage and again after
+        // it), which would act on the key twice; answered here, it is asked once.
+        protected override void OnPreviewKeyDown(PreviewKeyDownEventArgs e)
+        {
+            e.IsInputKey = IsInputKey(e.KeyData);
+            base.OnPreviewKeyDown(e);
+        }
+
         protected override void OnMouseMove(MouseEventArgs e)
         {
             // AutoScrollPosition is zero or negative, so adding its absolute value maps the mouse

@@ -140,6 +140,19 @@ namespace pelmefen.GardaZo
         //Обработка событий, требующие быстрого выбора (поиска) элементов (например, по первой букве)
         private void FileSystemSearchForVirtualItemHandler(object sender, SearchForVirtualItemEventArgs e)
         {
+            // From StartIndex to the end, then from the top; e.Index stays as it is when nothing
+            // matches.
+            for (int n = 0; n < engine.ItemsCount; n++)
+            {
+                int i = (e.StartIndex + n) % engine.ItemsCount;
+                string caption = engine.Items[i].Caption;
+                if (e.IsPrefixSearch ? caption.StartsWith(e.Text, StringComparison.OrdinalIgnoreCase)
+                                     : String.Equals(caption, e.Text, StringComparison.OrdinalIgnoreCase))
+                {
+                    e.Index = i;
+                    return;
+                }
+            }
         }
 
         //Назначение системного контейнера иконок управляемым контейнерам иконок ListView
@@ -220,6 +233,14 @@ namespace pelmefen.GardaZo
             {
                 return base.IsInputKey(keyData);
             }
+        }
+
+        // Mono asks IsInputKey twice for one key press (from PreProcessMessage and again after
+        // it), which would act on the key twice; answered here, it is asked once.
+        protected override void OnPreviewKeyDown(PreviewKeyDownEventArgs e)
+        {
+            e.IsInputKey = IsInputKey(e.KeyData);
+            base.OnPreviewKeyDown(e);
         }
 
         public void OneLevelUp()

@@ -41,7 +41,7 @@ namespace pelmefen.GardaZo
             ShellAPI.SHGetDesktopFolder(out desktop);
             // mainFolder always stays the desktop; OneLevelUp and SetPath bind absolute PIDLs
             // against it.
-            mainFolder = (IShellFolder)Marshal.GetTypedObjectForIUnknown(desktop, typeof(IShellFolder));
+            mainFolder = (IShellFolder)Marshal.GetObjectForIUnknown(desktop);
             if (shellFolderPtr == IntPtr.Zero)
             {
                 ShellAPI.SHGetDesktopFolder(out currFolderPtr);
@@ -50,7 +50,7 @@ namespace pelmefen.GardaZo
             {
                 currFolderPtr = shellFolderPtr;
             }
-            currFolder = (IShellFolder) Marshal.GetTypedObjectForIUnknown(currFolderPtr, typeof(IShellFolder));
+            currFolder = (IShellFolder)Marshal.GetObjectForIUnknown(currFolderPtr);
             // A zero PIDL stands for the desktop root itself.
             currPidl = new PIDL((IntPtr)0, false);
         }
@@ -84,7 +84,7 @@ namespace pelmefen.GardaZo
             {
                 currFolderPtr = shellFolder;
             }
-            currFolder = (IShellFolder)Marshal.GetTypedObjectForIUnknown(shellFolder, typeof(IShellFolder));
+            currFolder = (IShellFolder)Marshal.GetObjectForIUnknown(currFolderPtr);
             currPidl = pidl;
 
             // Saves history before UpdatePath changes currentPath, so the folder being left is
@@ -105,13 +105,13 @@ namespace pelmefen.GardaZo
                 IntPtr ppv;
                 if (mainFolder.BindToObject(head, IntPtr.Zero, ref ShellAPI.IID_IShellFolder, out ppv) == 0)
                 {
-                    currFolder = (IShellFolder)Marshal.GetTypedObjectForIUnknown(ppv, typeof(IShellFolder));
+                    currFolder = (IShellFolder)Marshal.GetObjectForIUnknown(ppv);
                 }
             }
             else
             {
                 ShellAPI.SHGetDesktopFolder(out currFolderPtr);
-                currFolder = (IShellFolder)Marshal.GetTypedObjectForIUnknown(currFolderPtr, typeof(IShellFolder));
+                currFolder = (IShellFolder)Marshal.GetObjectForIUnknown(currFolderPtr);
                 currPidl = new PIDL((IntPtr)0, false);
             }
 
@@ -136,7 +136,7 @@ namespace pelmefen.GardaZo
                 // against the current folder.
                 if (mainFolder.BindToObject(pidl, IntPtr.Zero, ref ShellAPI.IID_IShellFolder, out ppv) == 0)
                 {
-                    currFolder = (IShellFolder)Marshal.GetTypedObjectForIUnknown(ppv, typeof(IShellFolder));
+                    currFolder = (IShellFolder)Marshal.GetObjectForIUnknown(ppv);
                 }
                 else
                 {
@@ -153,7 +153,7 @@ namespace pelmefen.GardaZo
 
                 // A path that cannot be parsed resets to the desktop and reports an empty path.
                 ShellAPI.SHGetDesktopFolder(out currFolderPtr);
-                currFolder = (IShellFolder)Marshal.GetTypedObjectForIUnknown(currFolderPtr, typeof(IShellFolder));
+                currFolder = (IShellFolder)Marshal.GetObjectForIUnknown(currFolderPtr);
                 currPidl = new PIDL((IntPtr)0, false);
                 PathChangedTo("");
 	        }
@@ -195,7 +195,7 @@ namespace pelmefen.GardaZo
             {
                 if (currFolder.EnumObjects(MainWnd, grfFlags, out ppenumIDList) == 0)
                 {
-                    IEnumIDList idList = (IEnumIDList)Marshal.GetTypedObjectForIUnknown(ppenumIDList, typeof(IEnumIDList));
+                    IEnumIDList idList = (IEnumIDList)Marshal.GetObjectForIUnknown(ppenumIDList);
 
                     IntPtr item;
                     Int32 num;

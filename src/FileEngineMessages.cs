@@ -1,0 +1,10 @@
+namespace pelmefen.GardaZo
+{
+    /// <summary>
+    /// Codes the engine sends with its ErrorMessage event.
+    /// </summary>
+    public enum FileEngineMessages
+    {
+        PathNotFound
+    }
+}

@@ -1,0 +1,10 @@
+namespace pelmefen.GardaZo
+{
+    /// <summary>
+    /// Order asked of ShellItemCollection.Sort.
+    /// </summary>
+    public enum SortBy
+    {
+        Name
+    }
+}

@@ -9,8 +9,6 @@ namespace pelmefen.ShellDll
 {
     internal class FileSystemFolder : IShellFolder
     {
-        private const int E_FAIL = unchecked((int)0x80004005);
-
         private string m_path;
 
         public FileSystemFolder(string path)
@@ -28,7 +26,7 @@ namespace pelmefen.ShellDll
             if (!Directory.Exists(path))
             {
                 ppv = IntPtr.Zero;
-                return E_FAIL;
+                return ShellAPI.E_FAIL;
             }
             ppv = Marshal.GetIUnknownForObject(new FileSystemFolder(path));
             return 0;
@@ -51,7 +49,7 @@ namespace pelmefen.ShellDll
             catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
             {
                 ppenumIDList = IntPtr.Zero;
-                return E_FAIL;
+                return ShellAPI.E_FAIL;
             }
             ppenumIDList = Marshal.GetIUnknownForObject(new FileSystemEnum(entries.ConvertAll(System.IO.Path.GetFileName)));
             return 0;

@@ -11,7 +11,7 @@ namespace pelmefen.ShellDll
 {
     public static class ShellAPI
     {
-        private const int E_FAIL = unchecked((int)0x80004005);
+        internal const int E_FAIL = unchecked((int)0x80004005);
 
         // Not readonly: callers pass it by ref.
         public static Guid IID_IShellFolder = typeof(IShellFolder).GUID;

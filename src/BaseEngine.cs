@@ -67,9 +67,7 @@ namespace pelmefen.GardaZo
         {
             get
             {
-                // The check lets index == Count through, and the collection indexer handles that
-                // case.
-                if (index > items.Count || index < 0)
+                if (index >= items.Count || index < 0)
                 {
                     throw new Exception("Index is out of range");
                 }
@@ -153,8 +151,11 @@ namespace pelmefen.GardaZo
 #region Helper methods
         protected void SavePathToHistory(bool clearHystory)
         {
-            // On the first navigation currentPath is null, and that null is still stored.
-            back.Add(currentPath);
+            // On the first navigation currentPath is null; there is no place to go back to.
+            if (currentPath != null)
+            {
+                back.Add(currentPath);
+            }
 
             // Drops the oldest entry once the depth is exceeded, keeping the list at most
             // HistoryDepth long.

@@ -41,10 +41,12 @@ namespace pelmefen.GardaZo
         {
             this.InitializeComponent();
 
-            Graphics g = Graphics.FromHwnd(this.Handle);
-            // Row height is the height of one glyph plus 4 pixels of padding, so a 13-pixel font
-            // gives rows of 17 pixels.
-            rowHeight = (int)g.MeasureString("Q", this.Font).Height + 4;
+            using (Graphics g = Graphics.FromHwnd(this.Handle))
+            {
+                // Row height is the height of one glyph plus 4 pixels of padding, so a 13-pixel font
+                // gives rows of 17 pixels.
+                rowHeight = (int)g.MeasureString("Q", this.Font).Height + 4;
+            }
             
             //подключение обработчиков событий
             engine.ListChanged += new EventHandler(EngineListChanged);
@@ -70,8 +72,10 @@ namespace pelmefen.GardaZo
             set
             {
                 base.Font = value;
-                Graphics g = Graphics.FromHwnd(this.Handle);
-                rowHeight = (int)g.MeasureString("Q", this.Font).Height + 4;
+                using (Graphics g = Graphics.FromHwnd(this.Handle))
+                {
+                    rowHeight = (int)g.MeasureString("Q", this.Font).Height + 4;
+                }
             }
         }
 
@@ -153,7 +157,10 @@ namespace pelmefen.GardaZo
 
             // Draws straight onto the window outside OnPaint, so hover and focus changes show at
             // once without a full repaint.
-            PaintItem(Graphics.FromHwnd(this.Handle), i, j, rowHeight, index, isFocused, isHovered);
+            using (Graphics g = Graphics.FromHwnd(this.Handle))
+            {
+                PaintItem(g, i, j, rowHeight, index, isFocused, isHovered);
+            }
         }
 
         void PaintItem(Graphics g, int left, int top, int size, int itemNum, bool isFocused, bool isHovered)
@@ -181,14 +188,21 @@ namespace pelmefen.GardaZo
             }
 
             g.FillRectangle(background, new Rectangle(left, top, columnWidth, size));
+            // The gradient is made for this item alone; the system brush is shared.
+            if (background is LinearGradientBrush)
+            {
+                background.Dispose();
+            }
 
             if (isFocused)
             {
-                Pen pen = new Pen(SystemColors.ControlDarkDark);
-                pen.DashStyle = DashStyle.Dot;
-                // The frame is one pixel smaller than the cell so its right and bottom edges stay
-                // inside the filled area.
-                g.DrawRectangle(pen, new Rectangle(left, top, columnWidth - 1, size - 1));
+                using (Pen pen = new Pen(SystemColors.ControlDarkDark))
+                {
+                    pen.DashStyle = DashStyle.Dot;
+                    // The frame is one pixel smaller than the cell so its right and bottom edges stay
+                    // inside the filled area.
+                    g.DrawRectangle(pen, new Rectangle(left, top, columnWidth - 1, size - 1));
+                }
             }
 
             System.Drawing.Icon icon = engine.GetItemIcon(itemNum);
@@ -206,14 +220,15 @@ namespace pelmefen.GardaZo
             // are ignored and clipped. 18 pixels are then added for the icon.
             columnWidth = 50;
 
-            Graphics g = Graphics.FromHwnd(this.Handle);
-
-            for (int i = 0; i < engine.ItemsCount; i++)
+            using (Graphics g = Graphics.FromHwnd(this.Handle))
             {
-                int itemWidth = (int)g.MeasureString(engine[i].Caption, this.Font).Width;
-                if (itemWidth > columnWidth && itemWidth < 300)
+                for (int i = 0; i < engine.ItemsCount; i++)
                 {
-                    columnWidth = itemWidth;
+                    int itemWidth = (int)g.MeasureString(engine[i].Caption, this.Font).Width;
+                    if (itemWidth > columnWidth && itemWidth < 300)
+                    {
+                        columnWidth = itemWidth;
+                    }
                 }
             }
             columnWidth += 18;
@@ -225,10 +240,12 @@ namespace pelmefen.GardaZo
         //Переопределение обработчика события изменения размера окна
         protected override void OnResize(EventArgs e)
         {
-            Graphics g = Graphics.FromHwnd(this.Handle);
-            // Whole rows that fit in the control height; a 200-pixel control with 17-pixel rows
-            // gives 11.
-            rowsCount = (int)(this.Height / (g.MeasureString("Q", this.Font).Height + 4));
+            using (Graphics g = Graphics.FromHwnd(this.Handle))
+            {
+                // Whole rows that fit in the control height; a 200-pixel control with 17-pixel rows
+                // gives 11.
+                rowsCount = (int)(this.Height / (g.MeasureString("Q", this.Font).Height + 4));
+            }
         }
 
         //Переопределение обработчика события перерисовки окна
@@ -252,8 +269,9 @@ namespace pelmefen.GardaZo
                 PaintItem(e.Graphics, x, y, rowHeight + 4, i, i == engine.FocusedIndex, i == engine.HoveredIndex);
 
                 y += rowHeight + 4;
-                // Moves to the next column once another row would pass the client bottom.
-                if (y + rowHeight > this.ClientSize.Height)
+                // Moves to the next column after rowsCount rows, the layout that PaintItem, the
+                // keys and the mouse use.
+                if (y + rowHeight > rowsCount * (rowHeight + 4))
                 {
                     y = 0;
                     x += columnWidth;
@@ -309,7 +327,8 @@ namespace pelmefen.GardaZo
                     //с клавишей "Right" - устанавливаем фокус на первый объект
                     if (engine.FocusedIndex == -1 && FileSystemItemsCount > 0)
                     {
-                        engine.FocusedIndex = 0;
+                        FocusItem(0, true);
+                        return true;
                     }
                     FocusItem(engine.FocusedIndex + rowsCount < FileSystemItemsCount - 1
                         ? engine.FocusedIndex + rowsCount : FileSystemItemsCount - 1, true);
@@ -475,7 +494,7 @@ namespace pelmefen.GardaZo
             // Repaints the earlier focused item without its focus frame before focus moves.
             if (engine.FocusedIndex >= 0)
             {
-                PaintItem(engine.FocusedIndex, false, true);
+                PaintItem(engine.FocusedIndex, false, engine.FocusedIndex == engine.HoveredIndex);
             }
 
             if (FileSystemItems[index].Selected)

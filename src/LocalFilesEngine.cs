@@ -69,8 +69,7 @@ namespace pelmefen.GardaZo
             // happens.
             if (focusedIndex < 0 || focusedIndex > ItemsCount)
             {
-                new Exception("Item out of range");
-                return;
+                throw new Exception("Item out of range");
             }
 
             IntPtr shellFolder = this[focusedIndex].FolderPidl;
@@ -141,10 +140,12 @@ namespace pelmefen.GardaZo
                 else
                 {
                     RaiseMessage(FileEngineMessages.PathNotFound);
+                    Marshal.FreeCoTaskMem(pidl);
                     return false;
                 }
 
                 currPidl = new PIDL(pidl, true);
+                Marshal.FreeCoTaskMem(pidl);
                 PathChangedTo(sPath);
             }
 	        else
@@ -156,6 +157,8 @@ namespace pelmefen.GardaZo
                 currFolder = (IShellFolder)Marshal.GetObjectForIUnknown(currFolderPtr);
                 currPidl = new PIDL((IntPtr)0, false);
                 PathChangedTo("");
+                UpdateFileList();
+                return false;
 	        }
 
             UpdateFileList();
@@ -196,6 +199,7 @@ namespace pelmefen.GardaZo
                 if (currFolder.EnumObjects(MainWnd, grfFlags, out ppenumIDList) == 0)
                 {
                     IEnumIDList idList = (IEnumIDList)Marshal.GetObjectForIUnknown(ppenumIDList);
+                    Marshal.Release(ppenumIDList);
 
                     IntPtr item;
                     Int32 num;

@@ -148,7 +148,8 @@ namespace pelmefen.GardaZo
         }
 
         /// <summary>
-        /// Stays null for folders, since size is only read for files.
+        /// Stays null for folders, since size is only read for files, and while a file's size
+        /// can't be read.
         /// </summary>
         public string FormatedLength
         {
@@ -184,11 +185,11 @@ namespace pelmefen.GardaZo
                     // Goes through the Length setter; a value of -1 there would call back into
                     // this method.
                     this.Length = fi.Length;
+                    FormatFileSize();
                 }
                 catch (System.Exception)
                 {
                 }
-                FormatFileSize();
             }
         }
 

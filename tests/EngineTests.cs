@@ -13,17 +13,17 @@ namespace pelmefen.GardaZo.Tests
             {
                 FileListView view = new FileListView();
                 view.Path = folder.Path;
-                int errors = 0;
+                List<FileEngineMessages> errors = new List<FileEngineMessages>();
                 List<string> reported = new List<string>();
-                view.Engine.ErrorMessage += (sender, args) => errors++;
+                view.Engine.ErrorMessage += (sender, args) => errors.Add(args.Message);
                 view.PathChanged += (sender, args) => reported.Add(args.Path);
 
                 Assert.False(view.Engine.SetPath(folder.Sub("alpha.txt"), true));
-                Assert.Equal(1, errors);
+                Assert.Equal(FileEngineMessages.PathNotFound, Assert.Single(errors));
                 Assert.Equal(4, view.FileSystemItemsCount);
 
                 view.Path = folder.Sub("missing");
-                Assert.Equal(2, errors);
+                Assert.Equal(2, errors.Count);
                 Assert.Equal(new[] { "" }, reported);
                 Assert.Contains("tmp", TempFolder.Captions(view.FileSystemItems));
             }
@@ -49,6 +49,7 @@ namespace pelmefen.GardaZo.Tests
                 Assert.Equal(folder.Sub("beta"), engine.Path);
                 engine.GoForvard();
                 Assert.Equal(folder.Sub("gamma"), engine.Path);
+                Assert.Equal(new[] { folder.Path, folder.Sub("beta") }, engine.BackHistory);
 
                 engine.GoBack();
                 engine.Path = folder.Path;

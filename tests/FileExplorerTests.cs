@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
@@ -25,10 +26,17 @@ namespace pelmefen.GardaZo.Tests
             using (TempFolder folder = new TempFolder())
             {
                 FileExplorer explorer = new FileExplorer();
+                // Two whole rows and a part of a third: alpha.txt heads the second column.
+                explorer.Size = new Size(300, 50);
                 explorer.Path = folder.Path;
 
                 Assert.Equal(new[] { "beta", "gamma", "alpha.txt", "notes.txt" }, TempFolder.Captions(explorer.FileSystemItems));
                 Assert.All(new[] { 0, 2 }, i => Assert.Equal(16, explorer.Engine.GetItemIcon(i).Width));
+                using (Bitmap shot = new Bitmap(300, 50))
+                {
+                    explorer.DrawToBitmap(shot, new Rectangle(0, 0, 300, 50));
+                    Assert.Equal(new[] { true, false }, new[] { Drawn(shot, 1), Drawn(shot, 37) });
+                }
 
                 File.WriteAllText(folder.Sub("delta.txt"), "");
                 explorer.ReadList();
@@ -104,6 +112,22 @@ namespace pelmefen.GardaZo.Tests
                 Assert.Equal(new[] { folder.Sub("beta"), folder.Path }, reported);
                 Assert.Equal(4, explorer.FileSystemItemsCount);
             }
+        }
+
+        // Whether the icon place of the first column's row at top holds more than the background.
+        private static bool Drawn(Bitmap shot, int top)
+        {
+            for (int y = top; y < Math.Min(top + 13, shot.Height); y++)
+            {
+                for (int x = 1; x < 17; x++)
+                {
+                    if (shot.GetPixel(x, y).ToArgb() != SystemColors.Window.ToArgb())
+                    {
+                        return true;
+                    }
+                }
+            }
+            return false;
         }
 
         private static bool[] Selection(FileExplorer explorer)

@@ -7,7 +7,7 @@ namespace pelmefen.GardaZo.Events
     {
         FileEngineMessages message;
 
-        FileEngineMessages Message
+        public FileEngineMessages Message
         {
             set { message = value; }
             get { return message; }

@@ -52,7 +52,7 @@ namespace pelmefen.GardaZo
             }
             currFolder = (IShellFolder)Marshal.GetObjectForIUnknown(currFolderPtr);
             // A zero PIDL stands for the desktop root itself.
-            currPidl = new PIDL((IntPtr)0, false);
+            currPidl = new PIDL(IntPtr.Zero, false);
         }
 
 
@@ -111,7 +111,7 @@ namespace pelmefen.GardaZo
             {
                 ShellAPI.SHGetDesktopFolder(out currFolderPtr);
                 currFolder = (IShellFolder)Marshal.GetObjectForIUnknown(currFolderPtr);
-                currPidl = new PIDL((IntPtr)0, false);
+                currPidl = new PIDL(IntPtr.Zero, false);
             }
 
             UpdatePath();
@@ -155,7 +155,7 @@ namespace pelmefen.GardaZo
                 // A path that cannot be parsed resets to the desktop and reports an empty path.
                 ShellAPI.SHGetDesktopFolder(out currFolderPtr);
                 currFolder = (IShellFolder)Marshal.GetObjectForIUnknown(currFolderPtr);
-                currPidl = new PIDL((IntPtr)0, false);
+                currPidl = new PIDL(IntPtr.Zero, false);
                 PathChangedTo("");
                 UpdateFileList();
                 return false;

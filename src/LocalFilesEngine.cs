@@ -18,11 +18,11 @@ namespace pelmefen.GardaZo
         {
             get
             {
-                return CParent;
+                return mainWnd;
             }
             set
             {
-                CParent = value;
+                mainWnd = value;
             }
         }
 
@@ -30,7 +30,7 @@ namespace pelmefen.GardaZo
         private IShellFolder currFolder;
         private IntPtr currFolderPtr;
         private PIDL currPidl;
-        private IntPtr CParent;
+        private IntPtr mainWnd;
 
         public unsafe LocalFilesEngine(IntPtr shellFolderPtr)
         {

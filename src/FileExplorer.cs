@@ -127,7 +127,7 @@ namespace pelmefen.GardaZo
         {
             // Left edge of the column holding the item; with rowsCount 20 and columnWidth 120,
             // index 45 lies in column 2 at x = 240. Needs rowsCount above zero.
-            int position = ((int)(index / rowsCount)) * columnWidth;
+            int position = (index / rowsCount) * columnWidth;
             //Сдвиг картинки по горизонтали
             if ( position < Math.Abs(AutoScrollPosition.X)
                 ||
@@ -149,7 +149,7 @@ namespace pelmefen.GardaZo
         {
             // Converts a linear index into a cell: column = index / rowsCount, row = index %
             // rowsCount, then shifts by the scroll offset, which is zero or negative.
-            int i = ((int)(index / rowsCount)) * columnWidth;
+            int i = (index / rowsCount) * columnWidth;
             int j = (index % rowsCount) * rowHeight;
 
             i += this.AutoScrollPosition.X;
@@ -390,7 +390,7 @@ namespace pelmefen.GardaZo
 
             // Reverses the layout in PaintItem: column index times rowsCount plus the row under
             // the cursor.
-            int itemNum = ((int)(x / columnWidth)) * rowsCount + (int)(y / rowHeight);
+            int itemNum = (x / columnWidth) * rowsCount + y / rowHeight;
 
             // Repaints only when the pointer reaches a different item, to avoid drawing the same
             // cell again on every move.

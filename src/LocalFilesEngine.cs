@@ -213,13 +213,11 @@ namespace pelmefen.GardaZo
                             // create the same ShellItem.
                             if (currFolder.BindToObject(item, IntPtr.Zero, ref ShellAPI.IID_IShellFolder, out pcFolder) == 0)
                             {
-                                ShellItem folderItem = new ShellItem(currPidl, pcFolder, item);
-                                items.Add(folderItem);
+                                items.Add(new ShellItem(currPidl, pcFolder, item));
                             }
                             else
                             {
-                                ShellItem fileItem = new ShellItem(currPidl, pcFolder, item);
-                                items.Add(fileItem);
+                                items.Add(new ShellItem(currPidl, pcFolder, item));
                             }
                         }
                         catch (Exception){}

@@ -214,9 +214,8 @@ namespace pelmefen.GardaZo
         {
             ShellAPI.SHGFI flags = ShellAPI.SHGFI.PIDL | ShellAPI.SHGFI.SYSICONINDEX;
             ShellAPI.SHFILEINFO fi = new ShellAPI.SHFILEINFO();
-            ShellAPI.FILE_ATTRIBUTE attributes = 0;
             ShellAPI.SHGetFileInfo(m_pidl.Ptr,
-                                   attributes,
+                                   0,
                                    ref fi,
                                    ShellAPI.cbFileInfo,
                                    flags);
@@ -230,9 +229,8 @@ namespace pelmefen.GardaZo
             // afterwards.
             ShellAPI.SHGFI flags = ShellAPI.SHGFI.PIDL | ShellAPI.SHGFI.SYSICONINDEX;
             ShellAPI.SHFILEINFO fi = new ShellAPI.SHFILEINFO();
-            ShellAPI.FILE_ATTRIBUTE attributes = 0;
             ShellAPI.SHGetFileInfo(m_pidl.Ptr,
-                                   attributes,
+                                   0,
                                    ref fi,
                                    ShellAPI.cbFileInfo,
                                    flags | ShellAPI.SHGFI.SMALLICON | ShellAPI.SHGFI.ICON);
